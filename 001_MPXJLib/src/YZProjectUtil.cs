@@ -75,7 +75,7 @@ namespace MPXJLib
             List<int> ids = tasks.Select(p => p.UniqueID).ToList();
             while (tasks.Count > 0)
             {
-                noFindParentTasks.Clear();
+                noFindParentTasks = new List<YZTask>();
                 foreach (var aTask in tasks)
                 {
                     if (aTask.ParentTask != null)
@@ -203,7 +203,7 @@ namespace MPXJLib
             List<int> ids = tasks.Select(p => p.UniqueID).ToList();
             while (tasks.Count > 0)
             {
-                noFindParentTasks.Clear();
+                noFindParentTasks = new List<YZTask>();
                 foreach (var aTask in tasks)
                 {
                     if (aTask.ParentTask != null)
