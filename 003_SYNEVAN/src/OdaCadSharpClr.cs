@@ -5,6 +5,8 @@ using System.Drawing;
 
 namespace SYNEVAN
 {
+    public delegate void ViewCallback(float number);
+
     public class OdaCadSharpClr : IDisposable
     {
         /// <summary>
@@ -22,6 +24,19 @@ namespace SYNEVAN
         int m_lastX;                                            // 鼠标上一次拖拽响应的x坐标
         int m_lastY;                                           // 鼠标上一次拖拽响应的y坐标
 
+        public unsafe OdaCadSharpClr()
+        {
+            m_viewMPanel = new Panel();
+            m_oda = ModuleDll.YzView_create();
+            // The native view reports file-open progress through meterProgressCallback.
+            InitialFlag = ModuleDll.YzView_init(m_oda, meterProgressCallback);
+            m_viewMPanel.MouseDown += OnMouseDown;
+            m_viewMPanel.MouseUp += OnMouseUp;
+            m_viewMPanel.MouseMove += OnMouseMove;
+            m_viewMPanel.MouseWheel += OnMouseWheel;
+            m_viewMPanel.SizeChanged += OnSizeChanged;
+            m_viewMPanel.KeyDown += keyDownResponse;
+        }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool openCadFile(string path)
