@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using osg;
 using osgGA;
@@ -13,6 +15,67 @@ namespace SYNEVAN {
         protected unsafe IOSGCameraRoaming* m_osgCameraRoaming;
         protected OrbitRoaming m_orbitRoaming;
         protected PersonRoaming m_personRoaming;
+
+        public unsafe CameraRoaming(IOSGCameraRoaming* roam)
+        {
+            m_osgCameraRoaming = roam;
+            m_orbitRoaming = new OrbitRoaming(roam->getOrbitRoaming());
+            m_personRoaming = new PersonRoaming(roam->getPersonRoaming());
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool activeManipulator(MCameraRoamType type, [MarshalAs(UnmanagedType.U1)] bool home)
+        {
+            return m_osgCameraRoaming->activeManipulator((int)type, home);
+        }
+
+        public unsafe void revertHomePosition()
+        {
+            m_osgCameraRoaming->revertHomePosition();
+        }
+
+        public unsafe void zoomIn()
+        {
+            m_osgCameraRoaming->zoomIn();
+        }
+
+        public unsafe void zoomOut()
+        {
+            m_osgCameraRoaming->zoomOut();
+        }
+
+        /// <summary>
+        /// Appends the GUIDs of the selected elements; true when anything is selected.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool getSelectResult(List<string> guids)
+        {
+            string[] selected = m_osgCameraRoaming->getSelectResult();
+            guids.AddRange(selected);
+            return selected.Length > 0;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool getSelectParameter(List<sEntityAttribute> param, [MarshalAs(UnmanagedType.U1)] bool fisrtOne, [MarshalAs(UnmanagedType.U1)] bool needParam)
+        {
+            OSGElement[] selected = m_osgCameraRoaming->getSelectElements();
+            return ElementQuerier.fillAttributes(fisrtOne ? selected.Take(1) : selected, param, needParam);
+        }
+
+        public unsafe void locateSelectResult()
+        {
+            m_osgCameraRoaming->locateSelectResult();
+        }
+
+        public unsafe void considerMultiplePick([MarshalAs(UnmanagedType.U1)] bool consider)
+        {
+            m_osgCameraRoaming->considerMultiplePick(consider);
+        }
+
+        public unsafe void considerPickRelation([MarshalAs(UnmanagedType.U1)] bool consider)
+        {
+            m_osgCameraRoaming->considerPickRelation(consider);
+        }
 
         /// <summary>
         /// 获取轨迹球漫游器

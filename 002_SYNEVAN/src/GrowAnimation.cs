@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using osg;
 using osgGA;
@@ -13,6 +14,30 @@ namespace SYNEVAN {
         /// </summary>
         public unsafe GrowAnimation(IOSGViewCore* core) {
             m_osgViewCore = core;
+        }
+
+        public unsafe void setGrowState(List<string> guids, QGrowthType type, DateTime begin, DateTime end) {
+            m_osgViewCore->setGrowState(guids.ToArray(), (int)type, begin.Ticks, end.Ticks);
+        }
+
+        public unsafe void setGrowState(string guid, QGrowthType type, DateTime begin, DateTime end) {
+            m_osgViewCore->setGrowState(new[] { guid }, (int)type, begin.Ticks, end.Ticks);
+        }
+
+        public unsafe void clearGrowState() {
+            m_osgViewCore->clearGrowState();
+        }
+
+        public unsafe void startGrowAnimation() {
+            m_osgViewCore->startGrowAnimation();
+        }
+
+        public unsafe void gotoGrowAnimation(DateTime time) {
+            m_osgViewCore->gotoGrowAnimation(time.Ticks);
+        }
+
+        public unsafe void finishGrowAnimation() {
+            m_osgViewCore->finishGrowAnimation();
         }
         
         #region Dispose

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace SYNEVAN
@@ -71,6 +72,11 @@ namespace SYNEVAN
 			m_views.Clear();
 		}
 
+		private void Cleanup()
+		{
+			clearViews();
+		}
+
 		// 更新其他非视图数据
 		public void updateDataUI()
 		{
@@ -117,6 +123,35 @@ namespace SYNEVAN
 			m_osgDataCore = core;
 		}
 
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool openModels(List<string> files, [MarshalAs(UnmanagedType.U1)] bool loadGraph)
+		{
+			return m_osgDataCore->openModels(files.ToArray(), loadGraph);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool openModel(string file, [MarshalAs(UnmanagedType.U1)] bool loadGraph)
+		{
+			return m_osgDataCore->openModels(new[] { file }, loadGraph);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool closeModel(string file)
+		{
+			return m_osgDataCore->closeModels(new[] { file });
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool closeModels(List<string> files)
+		{
+			return m_osgDataCore->closeModels(files.ToArray());
+		}
+
+		public unsafe void closeAllModel()
+		{
+			m_osgDataCore->closeAllModel();
+		}
+
 		private void Cleanup()
 		{
 		}
@@ -145,6 +180,148 @@ namespace SYNEVAN
 		public unsafe ElementQuerier(IOSGDataCore* core)
 		{
 			m_osgDataCore = core;
+		}
+
+		// 底层记录转为属性
+		internal static sEntityAttribute fillAttribute(OSGElement element, sEntityAttribute att, bool needParam)
+		{
+			att.m_name = element.Name;
+			att.m_floor = element.Floor;
+			att.m_domain = element.Domain;
+			att.m_category = element.Category;
+			att.m_ID = element.ID;
+			att.m_GUID = element.GUID;
+			att.m_project = element.Project;
+			if (needParam)
+			{
+				foreach (var group in element.Parameters)
+				{
+					att.m_allparameter.Add(new sEntityParameter { m_paragroup = group.Key, m_parameter = new Dictionary<string, string>(group.Value) });
+				}
+			}
+			return att;
+		}
+
+		/// <summary>
+		/// Appends the elements to the caller's list; true when any was found.
+		/// </summary>
+		internal static bool fillAttributes(IEnumerable<OSGElement> elements, List<sEntityAttribute> atts, bool needParam)
+		{
+			int count = atts.Count;
+			atts.AddRange(elements.Select(element => fillAttribute(element, new sEntityAttribute(), needParam)));
+			return atts.Count > count;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getElementParameter(string guid, sEntityAttribute att, [MarshalAs(UnmanagedType.U1)] bool needParam)
+		{
+			OSGElement element = m_osgDataCore->findElement(guid);
+			if (null == element)
+			{
+				return false;
+			}
+			fillAttribute(element, att, needParam);
+			return true;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool isElementExist(string guid)
+		{
+			return null != m_osgDataCore->findElement(guid);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getModelGroupRelParameter(string guid, List<sEntityAttribute> atts, [MarshalAs(UnmanagedType.U1)] bool needParam)
+		{
+			return fillAttributes(m_osgDataCore->getMembers(OSGElementKind.ModelGroup, guid), atts, needParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getAssemblyRelParameter(string guid, List<sEntityAttribute> atts, [MarshalAs(UnmanagedType.U1)] bool needParam)
+		{
+			return fillAttributes(m_osgDataCore->getMembers(OSGElementKind.Assembly, guid), atts, needParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getParameterGroupName(List<string> names)
+		{
+			int count = names.Count;
+			names.AddRange(m_osgDataCore->getParameterGroupNames());
+			return names.Count > count;
+		}
+
+		// 模糊搜索（包含关键字）与精确搜索（整词相同），结果为GUID
+		unsafe bool search(OSGElementKind kind, string key, MSearchKeyType type, bool accurate, List<string> ids)
+		{
+			int count = ids.Count;
+			ids.AddRange(m_osgDataCore->search(kind, (OSGKeyType)type, key, accurate));
+			return ids.Count > count;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool obscureComponentSearch(string key, MSearchKeyType type, List<string> compIDs)
+		{
+			return search(OSGElementKind.Component, key, type, false, compIDs);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool obscureModelGroupSearch(string key, MSearchKeyType type, List<string> groupIDs)
+		{
+			return search(OSGElementKind.ModelGroup, key, type, false, groupIDs);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool accurateComponentSearch(string key, MSearchKeyType type, List<string> compIDs)
+		{
+			return search(OSGElementKind.Component, key, type, true, compIDs);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool accurateModelGroupSearch(string key, MSearchKeyType type, List<string> groupIDs)
+		{
+			return search(OSGElementKind.ModelGroup, key, type, true, groupIDs);
+		}
+
+		/// <summary>
+		/// With considerGroup, components that belong to a model group are left out: they are
+		/// reached through their group.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getAllComponentParameter(List<sEntityAttribute> result, [MarshalAs(UnmanagedType.U1)] bool needParam, [MarshalAs(UnmanagedType.U1)] bool considerGroup)
+		{
+			return fillAttributes(m_osgDataCore->getElements(OSGElementKind.Component).Where(element => !considerGroup || string.IsNullOrEmpty(element.Group)), result, needParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getAllModelGroupParameter(List<sEntityAttribute> result, [MarshalAs(UnmanagedType.U1)] bool needParam)
+		{
+			return fillAttributes(m_osgDataCore->getElements(OSGElementKind.ModelGroup), result, needParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getAllAssemblyParameter(List<sEntityAttribute> result, [MarshalAs(UnmanagedType.U1)] bool needParam)
+		{
+			return fillAttributes(m_osgDataCore->getElements(OSGElementKind.Assembly), result, needParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getAllAxisGridParameter(List<sEntityAttribute> result, [MarshalAs(UnmanagedType.U1)] bool needParam)
+		{
+			return fillAttributes(m_osgDataCore->getElements(OSGElementKind.AxisGrid), result, needParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getAllRoomSpaceParameter(List<sEntityAttribute> result, [MarshalAs(UnmanagedType.U1)] bool needParam)
+		{
+			return fillAttributes(m_osgDataCore->getElements(OSGElementKind.RoomSpace), result, needParam);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool getAllStoreyParameter(List<sStoreyAttribute> results)
+		{
+			int count = results.Count;
+			results.AddRange(m_osgDataCore->getElements(OSGElementKind.Storey).Select(element => new sStoreyAttribute { m_name = element.Name, m_elevation = element.Elevation, m_height = element.Height, m_GUID = element.GUID, m_project = element.Project }));
+			return results.Count > count;
 		}
 
 		private void Cleanup()

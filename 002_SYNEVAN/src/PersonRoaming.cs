@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using osg;
 using osgGA;
@@ -14,6 +15,37 @@ namespace SYNEVAN {
         public unsafe PersonRoaming(IOSGPersonRoaming* roam)
         {
             m_personRoaming = roam;
+        }
+
+        public unsafe void setGravity([MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            m_personRoaming->setGravity(b);
+        }
+
+        public unsafe void setCollision([MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            m_personRoaming->setCollision(b);
+        }
+
+        public unsafe void setThirdPerson([MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            m_personRoaming->setThirdPerson(b);
+        }
+
+        public unsafe void setMouseOperation([MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            m_personRoaming->setMouseOperation(b);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool loadModel(MemoryStream meshData, string meshExt, MemoryStream textureData, string textureExt)
+        {
+            return m_personRoaming->loadModel(meshData.ToArray(), meshExt, textureData.ToArray(), textureExt);
+        }
+
+        public unsafe void unloadModel()
+        {
+            m_personRoaming->unloadModel();
         }
 
         #region Dispose

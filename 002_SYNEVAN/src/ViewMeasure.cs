@@ -13,6 +13,34 @@ namespace SYNEVAN {
         protected unsafe IOSGOrbitRoaming* m_orbitRoaming;
         protected unsafe IOSGPersonRoaming* m_personRoaming;
         protected unsafe IOSGCameraRoaming* m_cameraRoaming;
+
+        public unsafe ViewMeasure(IOSGOrbitRoaming* orbit, IOSGPersonRoaming* person, IOSGCameraRoaming* camera)
+        {
+            m_orbitRoaming = orbit;
+            m_personRoaming = person;
+            m_cameraRoaming = camera;
+        }
+
+        // The managed type's value is the native measure code.
+        public unsafe void openMeasureFunction(MSMeasureType type)
+        {
+            m_cameraRoaming->openMeasureFunction((int)type);
+        }
+
+        public unsafe void closeMeasureFunction()
+        {
+            m_cameraRoaming->closeMeasureFunction();
+        }
+
+        public unsafe void endMeasureProcess()
+        {
+            m_cameraRoaming->endMeasureProcess();
+        }
+
+        public unsafe int getMeasureType()
+        {
+            return m_cameraRoaming->getMeasureType();
+        }
         #region Dispose
         ///  <summary>
         ///  Clean up any resources being used.
