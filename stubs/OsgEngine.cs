@@ -244,6 +244,7 @@ public class OSGViewState
     public int MeasuresEnded;
 
     public readonly Dictionary<ulong, (OSGElementKind Kind, OSGKeyType[] Order)> Trees = new Dictionary<ulong, (OSGElementKind, OSGKeyType[])>();
+    public ulong LastTree;
 
     internal List<OSGElement> elements(OSGElementKind kind)
     {
@@ -396,9 +397,7 @@ namespace osg
         /// </summary>
         public ulong createTree(OSGElementKind kind, OSGKeyType[] order)
         {
-            ulong tree = (ulong)state.Trees.Count + 1;
-            while (state.Trees.ContainsKey(tree))
-                tree++;
+            ulong tree = ++state.LastTree;
             state.Trees[tree] = (kind, order);
             return tree;
         }

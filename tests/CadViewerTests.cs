@@ -25,7 +25,7 @@ public class CadViewerTests
     }
 
     // What a user's mouse and keys do to the panel: the panel raises its events.
-    internal static void Raise(Control control, string method, EventArgs e)
+    static void Raise(Control control, string method, EventArgs e)
     {
         typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
     }
