@@ -111,6 +111,16 @@ public class OSGDataState
     public readonly List<OSGElement> Elements = new List<OSGElement>();
     /// <summary>The open model files (full paths), each with whether its graphics were loaded.</summary>
     public readonly Dictionary<string, bool> Models = new Dictionary<string, bool>();
+
+    internal OSGElement find(string guid)
+    {
+        return Elements.FirstOrDefault(element => element.GUID == guid);
+    }
+
+    internal List<OSGElement> ofKind(OSGElementKind kind)
+    {
+        return Elements.Where(element => element.Kind == kind).ToList();
+    }
 }
 
 public unsafe struct IOSGDataCore
@@ -165,12 +175,12 @@ public unsafe struct IOSGDataCore
 
     public OSGElement findElement(string guid)
     {
-        return state.Elements.FirstOrDefault(element => element.GUID == guid);
+        return state.find(guid);
     }
 
     public OSGElement[] getElements(OSGElementKind kind)
     {
-        return state.Elements.Where(element => element.Kind == kind).ToArray();
+        return state.ofKind(kind).ToArray();
     }
 
     /// <summary>
@@ -248,7 +258,7 @@ public class OSGViewState
 
     internal List<OSGElement> elements(OSGElementKind kind)
     {
-        return Data == null ? new List<OSGElement>() : Data.Elements.Where(element => element.Kind == kind).ToList();
+        return Data == null ? new List<OSGElement>() : Data.ofKind(kind);
     }
 
     internal IEnumerable<string> guids(OSGElementKind kind)
@@ -470,7 +480,7 @@ namespace osgGA
         public OSGElement[] getSelectElements()
         {
             var view = state;
-            return view.Selected.Select(guid => view.Data?.Elements.FirstOrDefault(element => element.GUID == guid)).Where(element => element != null).ToArray();
+            return view.Selected.Select(guid => view.Data?.find(guid)).Where(element => element != null).ToArray();
         }
 
         public void locateSelectResult() { state.Located = state.Selected.ToArray(); }

@@ -203,13 +203,18 @@ namespace SYNEVAN
 		}
 
 		/// <summary>
-		/// Appends the elements to the caller's list; true when any was found.
+		/// Appends what was found to the caller's list; true when anything was.
 		/// </summary>
+		static bool append<T>(List<T> results, IEnumerable<T> found)
+		{
+			int count = results.Count;
+			results.AddRange(found);
+			return results.Count > count;
+		}
+
 		internal static bool fillAttributes(IEnumerable<OSGElement> elements, List<sEntityAttribute> atts, bool needParam)
 		{
-			int count = atts.Count;
-			atts.AddRange(elements.Select(element => fillAttribute(element, new sEntityAttribute(), needParam)));
-			return atts.Count > count;
+			return append(atts, elements.Select(element => fillAttribute(element, new sEntityAttribute(), needParam)));
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -245,17 +250,13 @@ namespace SYNEVAN
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool getParameterGroupName(List<string> names)
 		{
-			int count = names.Count;
-			names.AddRange(m_osgDataCore->getParameterGroupNames());
-			return names.Count > count;
+			return append(names, m_osgDataCore->getParameterGroupNames());
 		}
 
 		// 模糊搜索（包含关键字）与精确搜索（整词相同），结果为GUID
 		unsafe bool search(OSGElementKind kind, string key, MSearchKeyType type, bool accurate, List<string> ids)
 		{
-			int count = ids.Count;
-			ids.AddRange(m_osgDataCore->search(kind, (OSGKeyType)type, key, accurate));
-			return ids.Count > count;
+			return append(ids, m_osgDataCore->search(kind, (OSGKeyType)type, key, accurate));
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -319,9 +320,7 @@ namespace SYNEVAN
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool getAllStoreyParameter(List<sStoreyAttribute> results)
 		{
-			int count = results.Count;
-			results.AddRange(m_osgDataCore->getElements(OSGElementKind.Storey).Select(element => new sStoreyAttribute { m_name = element.Name, m_elevation = element.Elevation, m_height = element.Height, m_GUID = element.GUID, m_project = element.Project }));
-			return results.Count > count;
+			return append(results, m_osgDataCore->getElements(OSGElementKind.Storey).Select(element => new sStoreyAttribute { m_name = element.Name, m_elevation = element.Elevation, m_height = element.Height, m_GUID = element.GUID, m_project = element.Project }));
 		}
 
 		private void Cleanup()

@@ -162,13 +162,13 @@ namespace SYNEVAN {
         }
 
         // 显示全部构件并勾选构件树
-        public unsafe void showAllComp() {
-            m_osgStateController->showKind(OSGElementKind.Component);
+        public void showAllComp() {
+            showCompEach();
             checkedCompTree();
         }
 
-        public unsafe void showAllAxis() {
-            m_osgStateController->showKind(OSGElementKind.AxisGrid);
+        public void showAllAxis() {
+            showAxisEach();
             checkedAxisTree();
         }
 
