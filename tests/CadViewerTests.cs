@@ -67,6 +67,7 @@ public class CadViewerTests
         Assert.True(viewer.openCadFile(Drawing));
         Raise(panel, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5, 6, 0));
         Raise(panel, "OnMouseDown", new MouseEventArgs(MouseButtons.Middle, 1, 5, 6, 0));
+        Assert.True(panel.Focused);
         Raise(panel, "OnMouseMove", new MouseEventArgs(MouseButtons.Middle, 0, 15, 26, 0));
         Raise(panel, "OnMouseUp", new MouseEventArgs(MouseButtons.Middle, 1, 15, 26, 0));
         Assert.Equal((5, 6, 15, 26), Assert.Single(native.Rotations));

@@ -61,9 +61,8 @@ public class ProjectTests
     public void TaskListJsonExportsToXml()
     {
         string json = TempFile(".json"), xml = TempFile(".xml");
-        var project = new YZProjectFile(Sample);
-        project.ExportAllTasksToJson(json);
-        project.ExportProjectToXml(json, xml);
+        new YZProjectFile(Sample).ExportAllTasksToJson(json);
+        new YZProjectFile().ExportProjectToXml(json, xml);
         var back = new YZProjectFile(xml);
         AssertSample(back);
         Assert.Equal(new[] { 2, 3 }, back.AllTasks.Where(t => t.ParentTask == 1).Select(t => t.UniqueID));

@@ -261,11 +261,13 @@ namespace MPXJLib
         }
 
         /// <summary>
-        /// Replaces ChildTasks with the tree read from a JSON task list before writing the XML.
+        /// Replaces ChildTasks with the tree read from a JSON task list, and AllTasks with the same
+        /// tasks so the links come from the JSON, before writing the XML.
         /// </summary>
         public void ExportProjectToXml(string fromJsonFilepath, string toXmlFilePath)
         {
             ChildTasks = ReadTasksFromJson(fromJsonFilepath);
+            AllTasks = ChildTasks.SelectMany(task => GetTasks(task)).ToList();
             ExportProjectToXml(toXmlFilePath);
         }
 

@@ -31,6 +31,8 @@ namespace SYNEVAN
             // The native view reports file-open progress through meterProgressCallback.
             InitialFlag = ModuleDll.YzView_init(m_oda, meterProgressCallback);
             m_viewMPanel.MouseDown += OnMouseDown;
+            // A plain Panel is not selectable: a click gives it the focus so wheel and keys reach it.
+            m_viewMPanel.MouseDown += (sender, e) => m_viewMPanel.Focus();
             m_viewMPanel.MouseUp += OnMouseUp;
             m_viewMPanel.MouseMove += OnMouseMove;
             m_viewMPanel.MouseWheel += OnMouseWheel;
