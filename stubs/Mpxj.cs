@@ -239,7 +239,7 @@ namespace net.sf.mpxj
             return task;
         }
 
-        public Relation AddPredecessor(Task targetTask, RelationType type, Duration lag)
+        public Relation addPredecessor(Task targetTask, RelationType type, Duration lag)
         {
             var relation = new Relation(this, targetTask, type, lag);
             m_predecessors.Add(relation);
@@ -447,7 +447,7 @@ namespace net.sf.mpxj.mspdi
                 var predecessor = project.GetTaskByUniqueID(new Integer((int)link.Value.Element(ns + "PredecessorUID")));
                 if (predecessor == null)
                     continue;
-                link.Key.AddPredecessor(predecessor,
+                link.Key.addPredecessor(predecessor,
                     RelationType.getInstance((int?)link.Value.Element(ns + "Type") ?? 1),
                     MspdiFormat.fromMinutes(((double?)link.Value.Element(ns + "LinkLag") ?? 0) / 10, (int?)link.Value.Element(ns + "LagFormat") ?? 7));
             }

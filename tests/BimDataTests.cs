@@ -63,6 +63,11 @@ public class BimDataTests : BimFixture
         data.dataLoad().openModel(Model, true);
         data.dataLoad().closeAllModel();
         Assert.False(query.isElementExist("wall-1"));
+
+        // A disposed view lets go of the data and of its panel.
+        view.Dispose();
+        Assert.Null(native.Data);
+        Assert.True(view.getRenderPanel().IsDisposed);
     }
 
     [Fact]

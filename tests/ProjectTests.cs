@@ -55,6 +55,10 @@ public class ProjectTests
         AssertSample(project);
         var root = Assert.Single(project.ChildTasks);
         Assert.Equal(new[] { 2, 3 }, root.ChildTasks.Select(t => t.UniqueID));
+        // Saved again from the rebuilt tree, each task is still in the JSON once.
+        project.ExportProjectToJson(json);
+        root = Assert.Single(YZProjectUtil.DeserializeProjectFromJson(json).ChildTasks);
+        Assert.Equal(new[] { 2, 3 }, root.ChildTasks.Select(t => t.UniqueID));
     }
 
     [Fact]
@@ -75,6 +79,11 @@ public class ProjectTests
         new YZProjectFile(Sample).ExportProjectToJson(json);
         YZProjectUtil.DeserializeProjectFromJson(json).ExportProjectToXml(xml);
         AssertSample(new YZProjectFile(xml));
+        // Straight from the project file, subtasks and their links are written too.
+        new YZProjectFile(Sample).ExportProjectToXml(xml);
+        AssertSample(new YZProjectFile(xml));
+        // A file that cannot be written fails instead of passing as written.
+        Assert.ThrowsAny<IOException>(() => new YZProjectFile(Sample).ExportProjectToXml(Path.Combine(TempFile(""), "out.xml")));
     }
 
     [Fact]

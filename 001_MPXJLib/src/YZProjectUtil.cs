@@ -144,14 +144,13 @@ namespace MPXJLib
         }
 
         /// <summary>
-        /// Flattens the tree parent-first, then clears each child list so the flat list holds no
-        /// nested copies. These are the same objects held by ChildTasks, so afterwards the
-        /// top-level tasks have empty child lists too.
+        /// Flattens the tree parent-first. These are the same objects held by ChildTasks, so the
+        /// tree keeps its children; the JSON holds no nested copies because a task's child list is
+        /// not serialised.
         /// </summary>
         List<YZTask> GetAllTasks()
         {
             var tasks = ChildTasks.SelectMany(task => GetTasks(task)).ToList();
-            tasks.ForEach(p => p.ChildTasks.Clear());
             return tasks;
         }
 
@@ -257,6 +256,7 @@ namespace MPXJLib
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -320,8 +320,9 @@ namespace MPXJLib
             // when MPXJ has none.
             task.setGUID(string.IsNullOrEmpty(yzTask.GUID) ? null : java.util.UUID.fromString(yzTask.GUID));
             task.setName(yzTask.Name);
-            task.setStart(yzTask.Start == null ? null : yzTask.Start.ToJavaDate());
-            task.setFinish(yzTask.Finish == null ? null : yzTask.Finish.ToJavaDate());
+            // default(DateTime) is how YZTask.CopyTask keeps a missing date.
+            task.setStart(yzTask.Start == default(DateTime) ? null : yzTask.Start.ToJavaDate());
+            task.setFinish(yzTask.Finish == default(DateTime) ? null : yzTask.Finish.ToJavaDate());
             task.setDuration(yzTask.Duration.ConverToDuration());
             task.setDurationText(yzTask.DurationText);
             task.setNotes(yzTask.Notes);
@@ -342,7 +343,7 @@ namespace MPXJLib
 
         public static void AddPredecessor(this Task task, Task targetTask, RelationType type, Duration lag)
         {
-            task.AddPredecessor(targetTask, type, lag);
+            task.addPredecessor(targetTask, type, lag);
         }
 
         public static RelationType ConverType(this RelationType type, YZRelationype yzrelationType)
@@ -474,6 +475,7 @@ namespace MPXJLib
         }
 
         public int? ParentTask { get; set; }
+        [JsonIgnore]
         public List<YZTask> ChildTasks { get; set; }
         public YZDuration Duration { get; set; }
         public string DurationText { get; set; }

@@ -89,6 +89,15 @@ namespace SYNEVAN
 		
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
+			if (disposing)
+			{
+				m_viewSetting.Dispose();
+				m_viewControl.Dispose();
+				m_viewCamera.Dispose();
+				m_viewGrowth.Dispose();
+				m_viewMeasure.Dispose();
+				m_modelView.Dispose();
+			}
 		}
 
 		public void Dispose()

@@ -70,6 +70,8 @@ namespace SYNEVAN
 				m_modelData.detachView(this);
 			}
 			unbindData();
+			m_stateController.Dispose();
+			m_viewMPanel.Dispose();
 		}
 	}
 }

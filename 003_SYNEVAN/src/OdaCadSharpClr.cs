@@ -54,7 +54,9 @@ namespace SYNEVAN
 
                     char* pchar = (char*)ptr.ToPointer();
                     IntPtr handle = m_viewMPanel.Handle;   // 视图窗口句柄
-                    if (ModuleDll.YzView_open(m_oda, (HWND__*)handle.ToPointer(), pchar))
+                    bool opened = ModuleDll.YzView_open(m_oda, (HWND__*)handle.ToPointer(), pchar);
+                    Marshal.FreeHGlobal(ptr);
+                    if (opened)
                     {
                         // Height comes before width here, and the resize handler uses the same
                         // order.
