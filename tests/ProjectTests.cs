@@ -70,6 +70,11 @@ public class ProjectTests
         var back = new YZProjectFile(xml);
         AssertSample(back);
         Assert.Equal(new[] { 2, 3 }, back.AllTasks.Where(t => t.ParentTask == 1).Select(t => t.UniqueID));
+        // A child listed before its parent still lands under it.
+        const string length = "\"Duration\":{\"Duration\":1,\"Units\":2},\"FinishSlack\":{\"Duration\":0,\"Units\":2}";
+        File.WriteAllText(json, "[{\"UniqueID\":5,\"ID\":2,\"ParentTask\":3," + length + "},{\"UniqueID\":3,\"ID\":1," + length + "}]");
+        new YZProjectFile().ExportProjectToXml(json, xml);
+        Assert.Equal(3, new YZProjectFile(xml).AllTasks.Single(t => t.UniqueID == 5).ParentTask);
     }
 
     [Fact]
