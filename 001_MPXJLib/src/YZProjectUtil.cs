@@ -267,7 +267,7 @@ namespace MPXJLib
         public void ExportProjectToXml(string fromJsonFilepath, string toXmlFilePath)
         {
             ChildTasks = ReadTasksFromJson(fromJsonFilepath);
-            AllTasks = ChildTasks.SelectMany(task => GetTasks(task)).ToList();
+            AllTasks = GetAllTasks();
             ExportProjectToXml(toXmlFilePath);
         }
 
