@@ -105,9 +105,8 @@ namespace MPXJLib
         /// </summary>
         public static ProjectFile ReadProject(string sourceFile)
         {
-            var project = ProjectReaderUtility.getProjectReader(sourceFile);
-            var file = project.read(sourceFile);
-            return file;
+            var reader = ProjectReaderUtility.getProjectReader(sourceFile);
+            return reader.read(sourceFile);
         }
     }
 
@@ -150,8 +149,7 @@ namespace MPXJLib
         /// </summary>
         List<YZTask> GetAllTasks()
         {
-            var tasks = ChildTasks.SelectMany(task => GetTasks(task)).ToList();
-            return tasks;
+            return ChildTasks.SelectMany(task => GetTasks(task)).ToList();
         }
 
         public List<YZRelation> GetRelations()
@@ -254,7 +252,7 @@ namespace MPXJLib
                 writer.setSaveVersion(SaveVersion.Project2013);
                 writer.write(mpxjProject, path);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -299,7 +297,7 @@ namespace MPXJLib
                 contructTaskTree(tasks, ref taskTree);
                 return taskTree;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return new List<YZTask>();
             }
@@ -437,9 +435,9 @@ namespace MPXJLib
                 // depends on this value.
                 ParentTask = task.getParentTask() == null
                     ? (int?)null
-                    : ((java.lang.Integer)task.getParentTask().getUniqueID()).intValue();
-                UniqueID = ((java.lang.Integer)task.getUniqueID()).intValue();
-                ID = ((java.lang.Integer)task.getID()).intValue();
+                    : task.getParentTask().getUniqueID().intValue();
+                UniqueID = task.getUniqueID().intValue();
+                ID = task.getID().intValue();
                 GUID = task.getGUID() == null ? "" : task.getGUID().toString();
                 Name = task.getName();
                 Notes = task.getNotes();
@@ -458,11 +456,11 @@ namespace MPXJLib
                 Predecessors.AddRange(task.getPredecessors().ToIEnumerable<Relation>().Select(p => new YZRelation
                 {
                     Lag = new YZDuration(p.getLag()),
-                    SourceTaskUniqueID = ((java.lang.Integer)p.getSourceTask().getUniqueID()).intValue(),
-                    SourceTaskID = ((java.lang.Integer)p.getSourceTask().getID()).intValue(),
+                    SourceTaskUniqueID = p.getSourceTask().getUniqueID().intValue(),
+                    SourceTaskID = p.getSourceTask().getID().intValue(),
                     SourceTaskName = p.getSourceTask().getName(),
-                    TargetTaskUniqueID = ((java.lang.Integer)p.getTargetTask().getUniqueID()).intValue(),
-                    TargetTaskID = ((java.lang.Integer)p.getTargetTask().getID()).intValue(),
+                    TargetTaskUniqueID = p.getTargetTask().getUniqueID().intValue(),
+                    TargetTaskID = p.getTargetTask().getID().intValue(),
                     TargetTaskName = p.getTargetTask().getName(),
                     Type = (YZRelationype)Enum.Parse(typeof(YZRelationype), p.getType().toString())
                 }));
