@@ -62,9 +62,8 @@ namespace SYNEVAN
 	{
 		public IBIMDataCLR()
 		{
-			ModelData modelData = new ModelData();
-			m_modelData = modelData;
-			m_dataQuery = new IBIMDataQueryCLR(modelData);
+			m_modelData = new ModelData();
+			m_dataQuery = new IBIMDataQueryCLR(m_modelData);
 			m_dataLoad = new IBIMDataLoadCLR(m_modelData);
 		}
 

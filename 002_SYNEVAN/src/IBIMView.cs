@@ -14,9 +14,8 @@ namespace SYNEVAN
 		/// </summary>
 		public IBIMViewCLR()
 		{
-			ModelView modelView = new ModelView();
-			m_modelView = modelView;
-			m_viewSetting = new IBIMViewSettingCLR(modelView);
+			m_modelView = new ModelView();
+			m_viewSetting = new IBIMViewSettingCLR(m_modelView);
 			m_viewControl = new IBIMViewControlCLR(m_modelView);
 			m_viewCamera = new IBIMViewCameraCLR(m_modelView);
 			m_viewGrowth = new IBIMViewGrowthCLR(m_modelView);
@@ -429,31 +428,13 @@ namespace SYNEVAN
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool createCompTree(List<MModelKeyType> treeOrder, TreeView treeWidget)
 		{
-			bool result;
-			if (m_modelView.stateController().createCompTree(treeOrder, treeWidget))
-			{
-				result = true;
-			}
-			else
-			{
-				result = false;
-			}
-			return result;
+			return m_modelView.stateController().createCompTree(treeOrder, treeWidget);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool createAxisTree(TreeView treeWidget)
 		{
-			bool result;
-			if (m_modelView.stateController().createAxisTree(treeWidget))
-			{
-				result = true;
-			}
-			else
-			{
-				result = false;
-			}
-			return result;
+			return m_modelView.stateController().createAxisTree(treeWidget);
 		}
 
 		// 销毁树
@@ -474,15 +455,15 @@ namespace SYNEVAN
 				}
 				else
 				{
-					int num = 0;
+					int uncheckedCount = 0;
 					foreach (TreeNode child in parent.Nodes)
 					{
 						if (!child.Checked)
 						{
-							num++;
+							uncheckedCount++;
 						}
 					}
-					if (num == parent.Nodes.Count)
+					if (uncheckedCount == parent.Nodes.Count)
 					{
 						parent.Checked = false;
 					}
@@ -525,12 +506,12 @@ namespace SYNEVAN
 				}
 				if (m_currentItem == e.Node)
 				{
-					bool flag = e.Node.Checked;
+					bool isChecked = e.Node.Checked;
 					// Every node in a tree handled here must be a YZTreeNode; any other TreeNode
 					// makes this cast throw InvalidCastException.
 					YZTreeNode yztreeNode = (YZTreeNode)e.Node;
 					TreeView treeView = yztreeNode.TreeView;
-					if (flag)
+					if (isChecked)
 					{
 						m_modelView.stateController().showTreeItem(yztreeNode.m_id, treeView);
 					}
@@ -538,8 +519,8 @@ namespace SYNEVAN
 					{
 						m_modelView.stateController().hideTreeItem(yztreeNode.m_id, treeView);
 					}
-					syncParentCheckState(e.Node, flag);
-					syncChildrenCheckState(e.Node, flag);
+					syncParentCheckState(e.Node, isChecked);
+					syncChildrenCheckState(e.Node, isChecked);
 					// Cleared so the next user click is accepted.
 					m_currentItem = null;
 				}

@@ -22,19 +22,19 @@ namespace c {
         }
 
         public override string ToString() {
-            string str2;
+            string innerExceptionText;
             if (this.InnerException != null) {
-                str2 = this.InnerException.ToString();
+                innerExceptionText = this.InnerException.ToString();
             }
             else {
-                str2 = string.Empty;
+                innerExceptionText = string.Empty;
             }
             // Placeholder {3} gets the nested exception text, or empty text when there is none; a
             // null Message or missing inner exception also prints as empty.
             if (this.NestedException != null) {
-                return string.Format(formatString, new object[] { base.GetType(), (this.Message != null) ? this.Message : string.Empty, (str2 != null) ? str2 : string.Empty, (this.NestedException != null) ? this.NestedException.ToString() : string.Empty });
+                return string.Format(formatString, new object[] { base.GetType(), (this.Message != null) ? this.Message : string.Empty, (innerExceptionText != null) ? innerExceptionText : string.Empty, (this.NestedException != null) ? this.NestedException.ToString() : string.Empty });
             }
-            return string.Format(formatString, new object[] { base.GetType(), (this.Message != null) ? this.Message : string.Empty, (str2 != null) ? str2 : string.Empty, string.Empty });
+            return string.Format(formatString, new object[] { base.GetType(), (this.Message != null) ? this.Message : string.Empty, (innerExceptionText != null) ? innerExceptionText : string.Empty, string.Empty });
         }
 
         public ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException) : base(message, innerException) {
