@@ -1,5 +1,6 @@
 // Stand-in for what 002_SYNEVAN takes from its C++/CLI module: the native language setting
-// (Module1.tt sets it, Module1.tu reads it) and the runtime's ModuleLoadException.
+// (Module1.setLanguageType sets it, Module1.getLanguageType reads it) and the runtime's
+// ModuleLoadException.
 using System;
 using System.Runtime.Serialization;
 
@@ -15,12 +16,12 @@ namespace c
     {
         static LanguageType s_language = LanguageType.Chinese;
 
-        public static void tt(LanguageType language)
+        public static void setLanguageType(LanguageType language)
         {
             s_language = language;
         }
 
-        public static LanguageType tu()
+        public static LanguageType getLanguageType()
         {
             return s_language;
         }

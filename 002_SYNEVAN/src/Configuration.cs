@@ -5,20 +5,20 @@ namespace SYNEVAN {
             // Any value other than MEnglish, including values outside the enum, selects Chinese.
             switch (type) {
             case MLanguageType.MChinese:
-                c.Module1.tt(c.LanguageType.Chinese);
+                c.Module1.setLanguageType(c.LanguageType.Chinese);
                 break;
             case MLanguageType.MEnglish:
-                c.Module1.tt(c.LanguageType.English);
+                c.Module1.setLanguageType(c.LanguageType.English);
                 break;
             default:
-                c.Module1.tt(c.LanguageType.Chinese);
+                c.Module1.setLanguageType(c.LanguageType.Chinese);
                 break;
             }
         }
         public static MLanguageType getLanguageType() {
             // Anything other than English reads back as MChinese, so Chinese is the default in
             // both directions.
-            switch (c.Module1.tu()) {
+            switch (c.Module1.getLanguageType()) {
             case c.LanguageType.Chinese:
                 return MLanguageType.MChinese;
             case c.LanguageType.English:
