@@ -1,4 +1,4 @@
-// Stand-in for what 002_SYNEVAN takes from its C++/CLI module: the native language setting
+// Stand-in for what SYNEVAN takes from its C++/CLI module: the native language setting
 // (Module1.setLanguageType sets it, Module1.getLanguageType reads it) and the runtime's
 // ModuleLoadException.
 using System;

@@ -1,5 +1,5 @@
 // Replacement for the Java runtime (java.lang, java.util) that MPXJ runs on, which is not served
-// here. It holds only the members that 001_MPXJLib and the MPXJ replacement call.
+// here. It holds only the members that MPXJLib and the MPXJ replacement call.
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 // Replacement for MPXJ (the project-file library, with its IKVM build), which is not served here.
-// Written from the callers in 001_MPXJLib/src/YZProjectUtil.cs, in the member forms they call. It
+// Written from the callers in MPXJLib/src/YZProjectUtil.cs, in the member forms they call. It
 // reads and writes MS Project XML (MSPDI) for real: tasks with UID, ID, GUID, name, type, start,
 // finish, duration, summary, notes and outline level, and predecessor links with type and lag.
 // Only .xml files can be read; any other extension fails as an unknown file type.

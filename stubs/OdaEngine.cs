@@ -1,4 +1,4 @@
-// Stand-in for the native CAD drawing engine under 003_SYNEVAN (a CAD system, not rebuilt here).
+// Stand-in for the native CAD drawing engine under OdaCadSharpClr (a CAD system, not rebuilt here).
 // It draws nothing: each call keeps what it was given in the YZOdaState of the view it names,
 // where a test can read it. Opening reads the file through and reports the share read as
 // progress; a file that cannot be read fails to open.

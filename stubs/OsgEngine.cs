@@ -1,4 +1,4 @@
-// Stand-in for the native BIM rendering engine under 002_SYNEVAN (a renderer, not rebuilt here).
+// Stand-in for the native BIM rendering engine under SYNEVAN (a renderer, not rebuilt here).
 // The data core really loads the plain model files that the README describes and answers from
 // what it loaded. The view core draws nothing: it keeps each view's state (visibility, highlight,
 // selection, transparency, colours, background, light, camera, grow states, measuring, trees) in
